@@ -179,9 +179,8 @@ namespace UruLogEditor
                     // must stay identical so the tags stay balanced.
                     if (!message.Color.Equals(Color.Black))
                     {
-                        // Color.Name is a known colour name such as "Red", or a hex ARGB string
-                        // like "ff123456" for custom colours.
-                        result += "<font color=\"" + message.Color.Name + "\">";
+                        // ToHtml gives a colour name such as "Red", or "#123456" for custom colours.
+                        result += "<font color=\"" + ColorTranslator.ToHtml(message.Color) + "\">";
                     }
                     result += HtmlText(message.ToString());
                     if (!message.Color.Equals(Color.Black))
@@ -214,7 +213,7 @@ namespace UruLogEditor
                     {
                         // The trailing space keeps the CSS declarations inside the style attribute
                         // separated.
-                        result += "color: " + message.Color.Name + " ";
+                        result += "color: " + ColorTranslator.ToHtml(message.Color) + " ";
                     }
                     result += "\">";
                     result += "<td>" + HtmlText(message.Timestamp) + "</td><td>" + HtmlText(message.Username) + "</td><td>" + HtmlText(message.Message) + "</td>";
@@ -247,7 +246,7 @@ namespace UruLogEditor
                     }
                     if (!message.Color.Equals(Color.Black))
                     {
-                        result += "[color=" + message.Color.Name + "]";
+                        result += "[color=" + ColorTranslator.ToHtml(message.Color) + "]";
                     }
                     // The BBCode export does no escaping. Message text containing [ ] tags passes
                     // through unchanged.

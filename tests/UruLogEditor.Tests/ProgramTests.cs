@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using Xunit;
 
@@ -39,6 +40,19 @@ namespace UruLogEditor.Tests
         public void EmptyLogPrintsNothing()
         {
             Assert.Equal("0||", Run("", "text html bbcode"));
+        }
+
+        [Fact]
+        public void CustomColoursAreExportedAsHex()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, "Al: d");
+            UruChatLog log = new UruChatLog(path, Color.Black);
+            File.Delete(path);
+            log.ColorMessage(0, Color.FromArgb(0x12, 0x34, 0x56));
+            Assert.Contains("<font color=\"#123456\">", log.ExportHtml());
+            Assert.Contains("color: #123456 ", log.ExportHtmlWithTables());
+            Assert.Contains("[color=#123456]", log.ExportBBCode());
         }
 
         [Theory]
