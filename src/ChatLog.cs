@@ -227,9 +227,9 @@ namespace UruLogEditor
         /// Encodes every field so chat text containing &lt; or &amp; cannot break the generated
         /// markup.
         /// </summary>
-        private static string HtmlText(object value)
+        private static string HtmlText(string value)
         {
-            return WebUtility.HtmlEncode(Convert.ToString(value));
+            return WebUtility.HtmlEncode(value);
         }
         public string ExportBBCode()
         {
