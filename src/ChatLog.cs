@@ -25,7 +25,7 @@ namespace UruLogEditor
         }
         public void LoadFromFile(string filename)
         {
-            T temp;
+            T message;
             TextReader reader = new StreamReader(filename);
             try
             {
@@ -33,15 +33,15 @@ namespace UruLogEditor
                 // a trailing empty line still becomes its own message.
                 while (reader.Peek() > -1)
                 {
-                    temp = new T();
+                    message = new T();
                     // currentId is never reset, so loading a second file continues numbering where
                     // the first stopped. The IDs then no longer start at 0, and the index loops in
                     // UruChatLog would miss messages.
-                    temp.ID = currentId++;
-                    temp.LoadFromString(reader.ReadLine());
+                    message.ID = currentId++;
+                    message.LoadFromString(reader.ReadLine());
                     // Add throws on a duplicate key. That cannot happen here because currentId is
                     // incremented for every message.
-                    _messages.Add(temp.ID, temp);
+                    _messages.Add(message.ID, message);
                 }
             }
             finally
